@@ -175,9 +175,8 @@ namespace ALDARIO.OnlineUpdateInfoFile
         [XmlAttribute("MinVersion")]
         public string MinVersionString
         {
-            // ToString(4) needs all four fields set. A value like "1.2" would make this getter
-            // throw during serialization.
-            get => _minVersion.ToString(4);
+            // Writes as many fields as the version has, so "1.2" is written back as "1.2".
+            get => _minVersion.ToString();
             // new Version throws on null or malformed text, so a bad MinVersion attribute makes
             // deserialization fail instead of falling back to the default.
             set => _minVersion = new Version(value);
@@ -199,9 +198,9 @@ namespace ALDARIO.OnlineUpdateInfoFile
         [XmlAttribute("MaxVersion")]
         public string MaxVersionString
         {
-            // Same four-field requirement as MinVersionString. An unset MaxVersion gives
+            // Same as MinVersionString. An unset MaxVersion gives
             // "2147483647.2147483647.2147483647.2147483647".
-            get => _maxVersion.ToString(4);
+            get => _maxVersion.ToString();
             set => _maxVersion = new Version(value);
         }
 
@@ -297,9 +296,7 @@ namespace ALDARIO.OnlineUpdateInfoFile
                     break;
 
                 case UpdateAction.UNZIP_AND_EXECUTE:
-                    // Only the pattern is required here. The date fields that are serialized for
-                    // this action are not checked.
-                    if (String.IsNullOrEmpty(ExecOrInstallFilePattern))
+                    if (String.IsNullOrEmpty(ExecOrInstallFilePattern) || String.IsNullOrEmpty(DateComparisonFile) || String.IsNullOrEmpty(DateString))
                     { return false; }
                     break;
 

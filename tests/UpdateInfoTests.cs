@@ -48,7 +48,8 @@ namespace ALDARIO.OnlineUpdateInfoFile.Tests
         {
             XDocument doc = Write(
                 new UpdateComponent { Name = "Viewer", Location = "L", DateString = "03/01/2025", DateComparisonFile = "Viewer.exe", CopyPath = "bin" },
-                new UpdateComponent { Name = "Lib", Location = "L", Action = UpdateAction.INSTALL_LIB, ComponentVersion = "2.0.0.0", VersionComparisonLib = "Lib.dll" });
+                new UpdateComponent { Name = "Lib", Location = "L", Action = UpdateAction.INSTALL_LIB, ComponentVersion = "2.0.0.0", VersionComparisonLib = "Lib.dll",
+                                      MinVersion = new Version(1, 2), MaxVersion = new Version(2, 0, 1) });
 
             Assert.Equal("UpdateInfo", doc.Root.Name.LocalName);
             XElement[] components = doc.Root.Elements("Component").ToArray();
@@ -56,8 +57,10 @@ namespace ALDARIO.OnlineUpdateInfoFile.Tests
             Assert.Equal(new[] { "Name", "ProfileVersion", "Location", "Action", "AfterUpdateAction", "ComponentDate", "DateComparisonFile", "CopyPath" },
                 AttributeNames(components[0]));
             Assert.Equal("COPY", (string)components[0].Attribute("Action"));
-            Assert.Equal(new[] { "Name", "ProfileVersion", "Location", "Action", "AfterUpdateAction", "ComponentVersion", "VersionComparisonLib" },
+            Assert.Equal(new[] { "Name", "ProfileVersion", "Location", "Action", "AfterUpdateAction", "ComponentVersion", "MinVersion", "MaxVersion", "VersionComparisonLib" },
                 AttributeNames(components[1]));
+            Assert.Equal("1.2", (string)components[1].Attribute("MinVersion"));
+            Assert.Equal("2.0.1", (string)components[1].Attribute("MaxVersion"));
         }
 
         [Theory]
@@ -145,7 +148,7 @@ namespace ALDARIO.OnlineUpdateInfoFile.Tests
         [InlineData(UpdateAction.COPY, "DateComparisonFile DateString CopyPath")]
         [InlineData(UpdateAction.UNZIP_AND_COPY, "DateComparisonFile DateString CopyPath")]
         [InlineData(UpdateAction.EXECUTE, "DateComparisonFile DateString")]
-        [InlineData(UpdateAction.UNZIP_AND_EXECUTE, "ExecOrInstallFilePattern")]
+        [InlineData(UpdateAction.UNZIP_AND_EXECUTE, "ExecOrInstallFilePattern DateComparisonFile DateString")]
         [InlineData(UpdateAction.INSTALL_LIB, "ComponentVersion VersionComparisonLib")]
         [InlineData(UpdateAction.UNZIP_AND_INSTALL_LIB, "ExecOrInstallFilePattern ComponentVersion VersionComparisonLib")]
         [InlineData(UpdateAction.INSTALL_DEVDESC, "ComponentVersion VersionComparisonDeviceID VersionComparisonDeviceType")]
