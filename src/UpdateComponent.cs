@@ -62,10 +62,9 @@ namespace ALDARIO.OnlineUpdateInfoFile
         {
             get
             {
-                ProfileVersion ret = ProfileVersion.BASE;
                 // If the attribute is missing or unparseable, BASE is used instead of the enum's
                 // zero value, which is not a defined ProfileVersion.
-                return Enum.TryParse(ProfileVersion_String, out ret) ? ret : ProfileVersion.BASE;
+                return Enum.TryParse(ProfileVersion_String, out ProfileVersion ret) ? ret : ProfileVersion.BASE;
             }
             set
             { 
